@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Reflection.Emit;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -763,6 +762,34 @@ namespace Calendar
 		}
 
 		private void FillInNotes() {
+		}
+
+		private void FillInAppts() {
+			MItemsCal = FillInFolderItems(MItemsCal, OlDefaultFolders.olFolderCalendar);
+		}
+
+		private void FillInTasks() {
+			MItemsTasks = FillInFolderItems(MItemsTasks, OlDefaultFolders.olFolderTasks);
+		}
+
+		/// <summary>
+		/// Fills the grid with the month's items of one folder and hooks their events; the collection
+		/// replaced is unhooked, so each change is handled once.
+		/// </summary>
+		private Items FillInFolderItems(Items ItemsOld, OlDefaultFolders Foldertype) {
+			if(ItemsOld != null) {
+				ItemsOld.ItemAdd -= new ItemsEvents_ItemAddEventHandler(OnItemAdd);
+				ItemsOld.ItemChange -= new ItemsEvents_ItemChangeEventHandler(OnItemChange);
+				ItemsOld.ItemRemove -= new ItemsEvents_ItemRemoveEventHandler(OnItemRemove);
+			}
+			Items ItemsForMonth = GetItemsForCurMonth(Foldertype);
+			if(ItemsForMonth != null) {
+				FillInItems(ItemsForMonth, Foldertype);
+				ItemsForMonth.ItemAdd += new ItemsEvents_ItemAddEventHandler(OnItemAdd);
+				ItemsForMonth.ItemChange += new ItemsEvents_ItemChangeEventHandler(OnItemChange);
+				ItemsForMonth.ItemRemove += new ItemsEvents_ItemRemoveEventHandler(OnItemRemove);
+			}
+			return ItemsForMonth;
 		}
 
 		private string SimpleMonthFilterForField(string StrField) {
@@ -1696,27 +1723,36 @@ namespace Calendar
 						Ti = Ti.Copy() as TaskItem;
 					}
 				}
-				if(Appt != null) {
-					// Only the date changes; time of day is kept, and the end moves by the same
-					// span so duration is unchanged.
-					DateTime DtNewStart = new DateTime(DtNew.Year, DtNew.Month, DtNew.Day, Appt.Start.Hour, Appt.Start.Minute, Appt.Start.Second);
-					TimeSpan TsDiff = DtNewStart - Appt.Start;
-					DateTime DtNewEnd = Appt.End + TsDiff;
-					Appt.Start = DtNewStart;
-					Appt.End = DtNewEnd;
-					Appt.Save();
-				} else if(Ti != null) {
-					DateTime DtCur = Ti.Status == OlTaskStatus.olTaskComplete ? Ti.DateCompleted : Ti.DueDate;
-					// The task keeps its time of day, and the date set is the one it is placed by:
-					// completion date if complete, due date otherwise.
-					DateTime DtNewTask = new DateTime(DtNew.Year, DtNew.Month, DtNew.Day, DtCur.Hour, DtCur.Minute, DtCur.Second);
-					if(Ti.Status == OlTaskStatus.olTaskComplete) {
-						Ti.DateCompleted = DtNewTask;
-					} else {
-						Ti.DueDate = DtNewTask;
-					}
-					Ti.Save();
+				MoveItemToDay(Appt != null ? (Object)Appt : Ti, DtNew);
+			}
+		}
+
+		/// <summary>
+		/// Moves an item to another day, keeping its time of day, and saves it.
+		/// </summary>
+		public void MoveItemToDay(Object ObjItem, DateTime DtNew) {
+			AppointmentItem Appt = ObjItem as AppointmentItem;
+			TaskItem Ti = ObjItem as TaskItem;
+			if(Appt != null) {
+				// Only the date changes; time of day is kept, and the end moves by the same
+				// span so duration is unchanged.
+				DateTime DtNewStart = new DateTime(DtNew.Year, DtNew.Month, DtNew.Day, Appt.Start.Hour, Appt.Start.Minute, Appt.Start.Second);
+				TimeSpan TsDiff = DtNewStart - Appt.Start;
+				DateTime DtNewEnd = Appt.End + TsDiff;
+				Appt.Start = DtNewStart;
+				Appt.End = DtNewEnd;
+				Appt.Save();
+			} else if(Ti != null) {
+				DateTime DtCur = Ti.Status == OlTaskStatus.olTaskComplete ? Ti.DateCompleted : Ti.DueDate;
+				// The task keeps its time of day, and the date set is the one it is placed by:
+				// completion date if complete, due date otherwise.
+				DateTime DtNewTask = new DateTime(DtNew.Year, DtNew.Month, DtNew.Day, DtCur.Hour, DtCur.Minute, DtCur.Second);
+				if(Ti.Status == OlTaskStatus.olTaskComplete) {
+					Ti.DateCompleted = DtNewTask;
+				} else {
+					Ti.DueDate = DtNewTask;
 				}
+				Ti.Save();
 			}
 		}
 
