@@ -703,6 +703,8 @@ namespace Calendar
 				if(Dt.Year == DtNow.Year && Dt.Month == DtNow.Month && Dt.Day == DtNow.Day) {
 					Lbl.Font = new Font(Lbl.Font, FontStyle.Bold);
 				}
+				// Reset first, so a weekday keeps no colour from the month shown before.
+				FlpInner.BackColor = Color.Empty;
 				if(NMonth == 0) {
 					Lbl.ForeColor = Color.DarkRed;
 					FlpInner.BackColor = MClrNotCurrentMonth;
