@@ -13,9 +13,18 @@ namespace Microsoft.Office.Interop.Outlook
 		internal static Inspector SInspector;
 		private NameSpace MNs;
 
+		private static Store SStore;
+
+		/// <summary>
+		/// As with Outlook's one running instance, every Application of the process shares one store,
+		/// loaded again only when OUTLOOK_STORE names another file.
+		/// </summary>
 		public Application()
 		{
-			MNs = new NameSpace(new Store(Environment.GetEnvironmentVariable("OUTLOOK_STORE")));
+			string StrPath = Environment.GetEnvironmentVariable("OUTLOOK_STORE");
+			if (SStore == null || SStore.MStrPath != StrPath)
+				SStore = new Store(StrPath);
+			MNs = new NameSpace(SStore);
 		}
 
 		public NameSpace GetNamespace(string Type)

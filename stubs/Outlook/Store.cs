@@ -12,7 +12,7 @@ namespace Microsoft.Office.Interop.Outlook
 {
 	internal class Store
 	{
-		private string MStrPath;
+		internal string MStrPath;
 		private XDocument MDoc;
 		internal string StoreID;
 		internal List<MAPIFolder> Folders;
