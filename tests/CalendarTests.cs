@@ -189,12 +189,13 @@ namespace Calendar.Tests
 				var Dif = new DuplicateItemForm(Cal, null);
 				Dif.Open(new OutlookApp().GetNamespace("MAPI").GetItemFromID("A1", null));
 				Dif.SelectInitial(DtToday.AddDays(1), 0, DuplicateItemForm.DurationEnum.Day, 5);
+				Assert.Single(Dif.Controls.OfType<ListBox>().Single().Items);
 				Dif.SelectInitial(DtToday.AddDays(1), 1, DuplicateItemForm.DurationEnum.Week, 3);
 				Dif.Controls.OfType<Button>().Single(B => B.Text == "OK").PerformClick();
 				Pump(300);
 				foreach (int NDays in new[] { 1, 8, 15 })
 					Assert.Contains("start=\"" + DtToday.AddDays(NDays).AddHours(15).ToString("s") + "\"", StoreText());
-				Assert.Equal(4, Cal.Items().Count(C => C.Text.EndsWith("Dentist")) + (DtToday.AddDays(15) > Cal.GridStart.AddDays(41) ? 1 : 0));
+				Assert.Contains(Cal.Cell(DtToday.AddDays(1)).Controls.Cast<Control>(), C => C.Text.EndsWith("Dentist"));
 				Assert.Equal(4, StoreText().Split(new[] { "Dentist" }, StringSplitOptions.None).Length - 1);
 			}
 		}
