@@ -796,8 +796,9 @@ namespace Calendar
 
 		private string SimpleMonthFilterForField(string StrField) {
 			// Dates are written with the current culture's short date format, so the restriction
-			// depends on Outlook parsing that same format.
-			return "[" + StrField + "] >= '" + MDtGridStart.ToShortDateString() + "' AND [" + StrField + "] <= '" + MDtGridEnd.ToShortDateString() + "'";
+			// depends on Outlook parsing that same format. The upper bound is the midnight after the
+			// grid's last day, so that whole day is included.
+			return "[" + StrField + "] >= '" + MDtGridStart.ToShortDateString() + "' AND [" + StrField + "] < '" + MDtGridEnd.AddDays(1).ToShortDateString() + "'";
 		}
 
 		private string MonthFilterForType(OlDefaultFolders Foldertype) {
@@ -831,7 +832,7 @@ namespace Calendar
 				// Otherwise items are limited to completed tasks or those due today or later,
 				// keeping overdue tasks off other months.
 				if(Foldertype == OlDefaultFolders.olFolderTasks) {
-					if(System.DateTime.Now >= MDtGridStart && System.DateTime.Now <= MDtGridEnd) {
+					if(System.DateTime.Now >= MDtGridStart && System.DateTime.Now < MDtGridEnd.AddDays(1)) {
 						string StrOver = "[Status] <> 2 AND [DueDate] < '" + System.DateTime.Now.ToShortDateString() + "'";
 						StrFilter = "(" + StrFilter + ") OR (" + StrOver + ")";
 					} else {
@@ -853,7 +854,7 @@ namespace Calendar
 
 		private bool IsItemInCurrentlyDisplayedMonth(Object ObjItem) {
 			DateTime Dt = DtForItem(ObjItem);
-			return (Dt >= MDtGridStart && Dt <= MDtGridEnd);
+			return (Dt >= MDtGridStart && Dt < MDtGridEnd.AddDays(1));
 		}
 
 		public DateTime DtForItem(Object ObjItem) {
@@ -1169,6 +1170,9 @@ namespace Calendar
 					// it.
 					int Nlocation = RemoveControlForItem(FlpOld != null ? FlpOld : Flp, ItemChanged);
 					AddControlForItem(Flp, ItemChanged, FlpOld == Flp ? Nlocation : -1);
+				} else if(FlpOld != null) {
+					// Moved out of the grid: only its old control goes.
+					RemoveControlForItem(FlpOld, ItemChanged);
 				}
 			} else {			// Us, ignore
 				DateTime DtLastMod = Appt != null ? Appt.LastModificationTime : Ti.LastModificationTime;
@@ -1477,6 +1481,7 @@ namespace Calendar
 
 		public void SetCalFolderEid(String StrFoldEid, String StrStoreEid) {
 			MMfoldCal = MNsMapi.GetFolderFromID(StrFoldEid, StrStoreEid);
+			MEidStoreCal = StrStoreEid;
 		}
 
 		public MAPIFolder GetTasksFolder() {
@@ -1489,6 +1494,7 @@ namespace Calendar
 
 		public void SetTasksFolderEid(String StrFoldEid, String StrStoreEid) {
 			MMfoldTasks = MNsMapi.GetFolderFromID(StrFoldEid, StrStoreEid);
+			MEidStoreTasks = StrStoreEid;
 		}
 
 		public Microsoft.Office.Interop.Outlook.NameSpace GetNameSpace() {
@@ -1504,9 +1510,11 @@ namespace Calendar
 
 				if(StrCalEid != "" && StrCalStoreEid != "") {
 					MMfoldCal = MNsMapi.GetFolderFromID(StrCalEid, StrCalStoreEid);
+					MEidStoreCal = StrCalStoreEid;
 				}
 				if(StrTaskEid != "" && StrTaskStoreEid != "") {
 					MMfoldTasks = MNsMapi.GetFolderFromID(StrTaskEid, StrTaskStoreEid);
+					MEidStoreTasks = StrTaskStoreEid;
 				}
 			} catch(Exception Exc) {
 				DbgLog.Log(DbgLog.LogLevel.LoglevNormal, "Exception trying to get folder - cal is " + (MMfoldCal != null ? "present" : "not present") + ", and exc message is " + Exc.Message + ".");

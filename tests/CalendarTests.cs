@@ -40,7 +40,9 @@ namespace Calendar.Tests
 		public void ShowsAppointmentsNotesAndTasksWhereTheyBelong()
 		{
 			DateTime DtLater = DtToday.AddDays(1);
-			using (var Cal = Start(Appt("A1", "Meeting", DtLater.AddHours(9)) + Appt("A2", "Holiday", DtLater, true) + Appt("A3", "Elsewhere", DtToday.AddMonths(3)),
+			DateTime DtFirst = DtToday.AddDays(1 - DtToday.Day);
+			DateTime DtGridEnd = DtFirst.AddDays(41 - ((int)DtFirst.DayOfWeek <= 1 ? (int)DtFirst.DayOfWeek + 7 : (int)DtFirst.DayOfWeek));
+			using (var Cal = Start(Appt("A1", "Meeting", DtLater.AddHours(9)) + Appt("A2", "Holiday", DtLater, true) + Appt("A3", "Elsewhere", DtToday.AddMonths(3)) + Appt("A4", "Last day", DtGridEnd.AddHours(10)),
 				Task("T1", "Overdue", DtToday.AddDays(-3)) + Task("T2", "Done", DtToday.AddDays(-5), DtLater) + Task("T3", "Later", DtLater)))
 			{
 				var CellLater = Cal.Cell(DtLater).Controls.Cast<Control>().Where(C => C.Name != "").Select(C => C.Text).ToList();
@@ -51,6 +53,13 @@ namespace Calendar.Tests
 				Assert.Equal(System.Drawing.Color.Red.ToArgb(), Overdue.ForeColor.ToArgb());
 				Assert.Same(Cal.Cell(DtToday), Overdue.Parent);
 				Assert.DoesNotContain(Cal.Items(), C => C.Text.Contains("Elsewhere"));
+				Assert.Same(Cal.Cell(DtGridEnd), Cal.Item("Last day").Parent);
+				// An item removed in Outlook after the last day's item was opened takes only its own place.
+				Cal.OpenItemFromCtrl(Cal.Item("Last day"), null);
+				((AppointmentItem)new OutlookApp().GetNamespace("MAPI").GetItemFromID("A1", null)).Delete();
+				Pump(200);
+				Assert.NotNull(Cal.Item("Last day"));
+				Assert.DoesNotContain(Cal.Items(), C => C.Text.Contains("Meeting"));
 			}
 		}
 
@@ -210,10 +219,16 @@ namespace Calendar.Tests
 				Assert.Contains("Folder Type Doesn't Match", Seen);
 				Assert.NotNull(Cal.Item("Family dinner"));
 				Assert.DoesNotContain(Cal.Items(), C => C.Text.Contains("Dentist"));
+				Seen = Answer("Cancel");
+				Cal.OpenItemFromCtrl(Cal.Item("Family dinner"), null);
+				Assert.Empty(Seen);
 			}
 			using (var Cal = Started())
 			{
-				Assert.NotNull(Cal.Item("Family dinner"));
+				var Seen = Answer("Cancel");
+				Cal.OpenItemFromCtrl(Cal.Item("Family dinner"), null);
+				Assert.Empty(Seen);
+				Assert.Contains("opened appointment \"Family dinner\"", SOut.ToString());
 				Answer("&Options...", "Choose &Calendar Folder...", "Calendar", "Cancel", "Close");
 				Cal.ShowHelpDlg();
 				Assert.Equal("Family", Cal.GetCalFolder().Name);
@@ -312,10 +327,13 @@ namespace Calendar.Tests
 		[Fact]
 		public void OutlookItemEventsKeepTheGridCurrentAfterNavigating()
 		{
-			using (var Cal = Start("", ""))
+			using (var Cal = Start(Appt("A1", "Moved away", DtToday.AddHours(8)), ""))
 			{
 				Cal.NextMonth.PerformClick();
 				Cal.LastMonth.PerformClick();
+				var Away = (AppointmentItem)new OutlookApp().GetNamespace("MAPI").GetItemFromID("A1", null);
+				Away.Start = DtToday.AddMonths(3);
+				Away.Save();
 				var Folder = new OutlookApp().GetNamespace("MAPI").GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
 				var Item = (AppointmentItem)Folder.Items.Add(OlItemType.olAppointmentItem);
 				Item.Subject = "Added";

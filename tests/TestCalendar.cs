@@ -27,8 +27,9 @@ namespace Calendar.Tests
 		}
 
 		/// <summary>
-		/// Writes a store with the folders Calendar, Tasks and Family (one appointment "Family dinner"
-		/// today), and with no saved settings; the explorer is opened first unless asked not to.
+		/// Writes a store with the folders Calendar and Tasks, and a second store with the folder Family
+		/// (one appointment "Family dinner" today), and with no saved settings; the explorer is opened
+		/// first unless asked not to.
 		/// </summary>
 		public static TestCalendar Start(string StrCal, string StrTasks, bool BExplorerOpen = true)
 		{
@@ -36,7 +37,7 @@ namespace Calendar.Tests
 			File.WriteAllText(SStrStore, "<store storeId='S1'>" +
 				"<folder name='Calendar' entryId='FCAL' type='olAppointmentItem'>" + StrCal + "</folder>" +
 				"<folder name='Tasks' entryId='FTASKS' type='olTaskItem'>" + StrTasks + "</folder>" +
-				"<folder name='Family' entryId='FFAM' type='olAppointmentItem'>" + Appt("F1", "Family dinner", DtToday.AddHours(19)) + "</folder></store>");
+				"<store storeId='S2'><folder name='Family' entryId='FFAM' type='olAppointmentItem'>" + Appt("F1", "Family dinner", DtToday.AddHours(19)) + "</folder></store></store>");
 			Environment.SetEnvironmentVariable("OUTLOOK_STORE", SStrStore);
 			Registry.CurrentUser.DeleteSubKeyTree("Software\\Syvorix", false);
 			typeof(OutlookApp).GetField("SExplorer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);

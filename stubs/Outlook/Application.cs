@@ -1,6 +1,7 @@
 // Stand-in for Outlook's interop assembly: the application, its MAPI namespace, and the explorer and
 // inspector windows, which here are a line on standard output. The store is one XML file (Store.cs).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -79,20 +80,18 @@ namespace Microsoft.Office.Interop.Outlook
 
 		public MAPIFolder GetFolderFromID(string EntryIDFolder, object EntryIDStore)
 		{
-			CheckStore(EntryIDStore);
-			MAPIFolder Fold = MStore.Folders.FirstOrDefault(F => F.EntryID == EntryIDFolder);
+			MAPIFolder Fold = StoreOf(EntryIDStore).Folders.FirstOrDefault(F => F.EntryID == EntryIDFolder);
 			if (Fold == null)
 				throw new COMException("The folder " + EntryIDFolder + " is not in the store.", unchecked((int)0x8004010F));
 			return Fold;
 		}
 
 		/// <summary>
-		/// A null or empty store ID means the default (here the only) store.
+		/// A null or empty store ID means the default store, and only that store is searched.
 		/// </summary>
 		public object GetItemFromID(string EntryIDItem, object EntryIDStore)
 		{
-			CheckStore(EntryIDStore);
-			foreach (MAPIFolder Fold in MStore.Folders)
+			foreach (MAPIFolder Fold in StoreOf(EntryIDStore).Folders)
 			{
 				object Item = Fold.FindItem(EntryIDItem);
 				if (Item != null)
@@ -109,7 +108,8 @@ namespace Microsoft.Office.Interop.Outlook
 				Button ButtonOk = new Button();
 				Button ButtonCancel = new Button();
 				ListFolders.Dock = DockStyle.Fill;
-				ListFolders.Items.AddRange(MStore.Folders.Select(F => (object)F.Name).ToArray());
+				List<MAPIFolder> Folders = MStore.Stores.SelectMany(S => S.Folders).ToList();
+				ListFolders.Items.AddRange(Folders.Select(F => (object)F.Name).ToArray());
 				ButtonOk.Text = "OK";
 				ButtonOk.DialogResult = DialogResult.OK;
 				ButtonOk.Dock = DockStyle.Bottom;
@@ -122,15 +122,19 @@ namespace Microsoft.Office.Interop.Outlook
 				FormPick.CancelButton = ButtonCancel;
 				if (FormPick.ShowDialog() != DialogResult.OK || ListFolders.SelectedIndex < 0)
 					return null;
-				return MStore.Folders[ListFolders.SelectedIndex];
+				return Folders[ListFolders.SelectedIndex];
 			}
 		}
 
-		private void CheckStore(object EntryIDStore)
+		private Store StoreOf(object EntryIDStore)
 		{
 			string StrStore = EntryIDStore as string;
-			if (!string.IsNullOrEmpty(StrStore) && StrStore != MStore.StoreID)
+			if (string.IsNullOrEmpty(StrStore))
+				return MStore;
+			Store StoreFound = MStore.Stores.FirstOrDefault(S => S.StoreID == StrStore);
+			if (StoreFound == null)
 				throw new COMException("The store " + StrStore + " is not open.", unchecked((int)0x8004010F));
+			return StoreFound;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for Outlook's interop assembly: the store, one XML file a person can read and edit, and its
 // folders. The file's path comes from the environment variable OUTLOOK_STORE; a missing file starts as
-// an empty Calendar and Tasks folder. Saving or deleting an item writes the file and raises the item
+// an empty Calendar and Tasks folder. The file's root is the default store; a <store> element inside it
+// is a further store, as an opened data file is in Outlook. Saving or deleting an item writes the file and raises the item
 // events on the folder's live Items collections.
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,7 @@ namespace Microsoft.Office.Interop.Outlook
 		private XDocument MDoc;
 		internal string StoreID;
 		internal List<MAPIFolder> Folders;
+		internal List<Store> Stores;
 
 		internal Store(string StrPath)
 		{
@@ -25,8 +27,24 @@ namespace Microsoft.Office.Interop.Outlook
 			else
 				MDoc = new XDocument(new XElement("store", new XAttribute("storeId", NewID()),
 					NewFolder("Calendar", OlItemType.olAppointmentItem), NewFolder("Tasks", OlItemType.olTaskItem)));
-			StoreID = (string)MDoc.Root.Attribute("storeId");
-			Folders = MDoc.Root.Elements("folder").Select(E => new MAPIFolder(this, E)).ToList();
+			Open(MDoc.Root);
+			Stores = new[] { this }.Concat(MDoc.Root.Elements("store").Select(E => new Store(this, E))).ToList();
+		}
+
+		/// <summary>
+		/// A further store, kept in the default store's file.
+		/// </summary>
+		private Store(Store StoreDefault, XElement El)
+		{
+			MStrPath = StoreDefault.MStrPath;
+			MDoc = StoreDefault.MDoc;
+			Open(El);
+		}
+
+		private void Open(XElement El)
+		{
+			StoreID = (string)El.Attribute("storeId");
+			Folders = El.Elements("folder").Select(E => new MAPIFolder(this, E)).ToList();
 		}
 
 		internal static string NewID()
