@@ -158,7 +158,12 @@ namespace Calendar
             TopMost = true;
             TopMost = false;
 
-            // Cleared on every Open so controls from a previously shown day don't accumulate.
+            // Cleared on every Open, and disposed, so controls from a previously shown day don't
+            // accumulate.
+            for (int NCtl = flowLayoutPanelCtls.Controls.Count - 1; NCtl >= 0; NCtl--)
+            {
+                flowLayoutPanelCtls.Controls[NCtl].Dispose();
+            }
             flowLayoutPanelCtls.Controls.Clear();
             foreach (Control Clt in FlpSender.Controls)
             {

@@ -17,17 +17,21 @@ namespace Calendar
 
         public static string StrGetOpt(string StrOptName)
         {
-            RegistryKey Pkey = RegKey();
-            object       Objval = (Pkey == null ? null : Pkey.GetValue(StrOptName));
-            // A missing value is returned as an empty string.
-            if (Objval == null) return "";
-            return Objval.ToString();
+            using (RegistryKey Pkey = RegKey())
+            {
+                object       Objval = (Pkey == null ? null : Pkey.GetValue(StrOptName));
+                // A missing value is returned as an empty string.
+                if (Objval == null) return "";
+                return Objval.ToString();
+            }
         }
 
         public static void StrSetOpt(string StrOptName, string StrToSet)
         {
-            RegistryKey Pkey = RegKey();
-            Pkey.SetValue(StrOptName, StrToSet);       
+            using (RegistryKey Pkey = RegKey())
+            {
+                Pkey.SetValue(StrOptName, StrToSet);
+            }
         }
 
         public static int NGetOpt(string StrOptName)

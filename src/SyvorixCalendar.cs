@@ -683,6 +683,10 @@ namespace Calendar
 				FlowLayoutPanel FlpInner = this.GetFlowLayoutPanel(Pnl);
 				Label Lbl = new Label();
 
+				// Disposed, not only removed, so their window handles don't pile up.
+				for(int NCtl = FlpInner.Controls.Count - 1; NCtl >= 0; NCtl--) {
+					FlpInner.Controls[NCtl].Dispose();
+				}
 				FlpInner.Controls.Clear();
 
 				// Get rid of any associated expando button
@@ -690,6 +694,7 @@ namespace Calendar
 					Button Btn = ControlTmp as Button;
 					if(Btn != null) {
 						Pnl.Controls.Remove(Btn);
+						Btn.Dispose();
 						break;
 					}
 				}
@@ -950,7 +955,7 @@ namespace Calendar
 			}
 			FlowLayoutPanel Flp = null;
 			// Dates outside the six-row grid return null, and callers then skip the item.
-			if(Cro.MCol >= 0 && Cro.MCol < MCDaysPerWeek && Cro.MRow >= 0 && Cro.MRow < 7) {
+			if(Cro.MCol >= 0 && Cro.MCol < MCDaysPerWeek && Cro.MRow >= 1 && Cro.MRow < 7) {
 				Panel PnlCell = (Panel)tableLayoutPanelCal.GetControlFromPosition(Cro.MCol, Cro.MRow);
 				foreach(Control CntrlTmp in PnlCell.Controls) {
 					if(CntrlTmp is FlowLayoutPanel) {
@@ -1193,6 +1198,10 @@ namespace Calendar
 				if(Ti != null) {
 					if(MTimerTaskCheck != null) {
 						MTimerTaskCheck.Stop();
+						// Another task's box still waiting is saved now, so it isn't dropped.
+						if(MCbTaskCheck != null && MCbTaskCheck != CbCntrl) {
+							TaskCheckTimerEventProcessor(null, null);
+						}
 					} else {
 						MTimerTaskCheck = new Timer();
 						MTimerTaskCheck.Tick += new EventHandler(TaskCheckTimerEventProcessor);
@@ -1306,7 +1315,8 @@ namespace Calendar
 						}
 					}
 					MEidLastItemWorkingWith = Ctrl.Name;
-				} catch {			// Doesn't matter if there's a problem, we ignore it
+				} catch(Exception Exc) {
+					CheckForOutlookClosed(Exc);
 				}
 			}
 		}
@@ -1351,6 +1361,7 @@ namespace Calendar
 				Regkey.SetValue("Width", this.Width);
 				Regkey.SetValue("Height", this.Height);
 			}
+			Regkey.Close();
 		}
 
 		public void DisableApp() {
@@ -1582,6 +1593,7 @@ namespace Calendar
 				if(ObjWidth != null && ObjHeight != null) {
 					this.Size = new Size(Convert.ToInt32(ObjWidth), Convert.ToInt32(ObjHeight));
 				}
+				Regkey.Close();
 			}
 			MTimerPositionWindow.Stop();
 		}
