@@ -1,8 +1,8 @@
 // Stand-in for Outlook's interop assembly: the store, one XML file a person can read and edit, and its
 // folders. The file's path comes from the environment variable OUTLOOK_STORE; a missing file starts as
 // an empty Calendar and Tasks folder. The file's root is the default store; a <store> element inside it
-// is a further store, as an opened data file is in Outlook. Saving or deleting an item writes the file and raises the item
-// events on the folder's live Items collections.
+// is a further store, as an opened data file is in Outlook. Saving or deleting an item writes the file
+// and raises the item events on the folder's live Items collections.
 using System;
 using System.Collections.Generic;
 using System.IO;
