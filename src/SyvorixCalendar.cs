@@ -399,7 +399,7 @@ namespace Calendar
 			// Days from the grid start become a cell: column is the remainder mod 7, row is the
 			// quotient plus 1 because row 0 holds the weekday labels. Example: 9 days in gives
 			// column 2, row 2.
-			TimeSpan ts = dt - MDtGridStart;
+			TimeSpan ts = dt.Date - MDtGridStart;
 			int NRet = ts.Days;
 			ColRow Cro = new ColRow();
 			Cro.MCol = NRet % 7;

@@ -332,7 +332,7 @@ namespace Calendar.Tests
 				Cal.NextMonth.PerformClick();
 				Cal.LastMonth.PerformClick();
 				var Away = (AppointmentItem)new OutlookApp().GetNamespace("MAPI").GetItemFromID("A1", null);
-				Away.Start = DtToday.AddMonths(3);
+				Away.Start = Cal.GridStart.AddHours(-2);
 				Away.Save();
 				var Folder = new OutlookApp().GetNamespace("MAPI").GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
 				var Item = (AppointmentItem)Folder.Items.Add(OlItemType.olAppointmentItem);
@@ -340,6 +340,7 @@ namespace Calendar.Tests
 				Item.Start = DtToday.AddHours(10);
 				Item.Save();
 				Pump(200);
+				Assert.DoesNotContain(Cal.Items(), C => C.Text.EndsWith("Moved away"));
 				Assert.Equal(1, Cal.Items().Count(C => C.Text.EndsWith("Added")));
 				Item.Subject = "Changed";
 				Item.Start = DtToday.AddDays(1).AddHours(10);
