@@ -40,8 +40,7 @@ namespace Calendar.Tests
 		public void ShowsAppointmentsNotesAndTasksWhereTheyBelong()
 		{
 			DateTime DtLater = DtToday.AddDays(1);
-			DateTime DtFirst = DtToday.AddDays(1 - DtToday.Day);
-			DateTime DtGridEnd = DtFirst.AddDays(41 - ((int)DtFirst.DayOfWeek <= 1 ? (int)DtFirst.DayOfWeek + 7 : (int)DtFirst.DayOfWeek));
+			DateTime DtGridEnd = GridStartOf(DtToday.AddDays(1 - DtToday.Day)).AddDays(41);
 			using (var Cal = Start(Appt("A1", "Meeting", DtLater.AddHours(9)) + Appt("A2", "Holiday", DtLater, true) + Appt("A3", "Elsewhere", DtToday.AddMonths(3)) + Appt("A4", "Last day", DtGridEnd.AddHours(10)),
 				Task("T1", "Overdue", DtToday.AddDays(-3)) + Task("T2", "Done", DtToday.AddDays(-5), DtLater) + Task("T3", "Later", DtLater)))
 			{
@@ -94,8 +93,7 @@ namespace Calendar.Tests
 				foreach (DateTime DtFirst in new[] { new DateTime(2026, 11, 1), new DateTime(2027, 11, 1), new DateTime(2026, 12, 1) })
 				{
 					Cal.Go(DtFirst);
-					int NBack = (int)DtFirst.DayOfWeek <= 1 ? (int)DtFirst.DayOfWeek + 7 : (int)DtFirst.DayOfWeek;
-					Assert.Equal(DtFirst.AddDays(-NBack), Cal.GridStart);
+					Assert.Equal(GridStartOf(DtFirst), Cal.GridStart);
 				}
 			}
 		}
@@ -393,6 +391,15 @@ namespace Calendar.Tests
 				Assert.Contains("---- Process ID: " + System.Diagnostics.Process.GetCurrentProcess().Id + ", Ver: 1.0", File.ReadAllText(LogPath()));
 				Assert.Contains("InitOutlook done.", File.ReadAllText(LogPath()));
 			}
+		}
+
+		/// <summary>
+		/// The grid starts a week before the 1st when the 1st falls on Sunday or Monday.
+		/// </summary>
+		static DateTime GridStartOf(DateTime DtFirst)
+		{
+			int NBack = (int)DtFirst.DayOfWeek <= 1 ? (int)DtFirst.DayOfWeek + 7 : (int)DtFirst.DayOfWeek;
+			return DtFirst.AddDays(-NBack);
 		}
 
 		static string LogPath()
