@@ -89,6 +89,8 @@ namespace Calendar
 
         }
 
+        #endregion
+
         public ExpandoDayForm(SyvorixCalendar App, ContextMenuStrip CmsRightClick)
         {
             InitializeComponent();
@@ -97,8 +99,6 @@ namespace Calendar
             // Registration lets OnOpeningItem hide this window when the application opens an item.
             MApp.AddCalEventsObserver(this);
         }
-
-        #endregion
 
        
 
@@ -115,20 +115,20 @@ namespace Calendar
         /// </summary>
         protected void MoveRectToWorkingArea()
         {
-            int WIdth = this.Location.X + this.Size.Width;
-            int Height = this.Location.Y + this.Size.Height;
+            int NRight = this.Location.X + this.Size.Width;
+            int NBottom = this.Location.Y + this.Size.Height;
             int NewX = this.Location.X;
             int NewY = this.Location.Y;
             Rectangle WorkingRect =
                 Screen.GetWorkingArea(new Point(this.Location.X,
                 this.Location.Y));
 
-            if (Height > WorkingRect.Bottom)
+            if (NBottom > WorkingRect.Bottom)
             {
                 NewY = WorkingRect.Bottom - this.Size.Height;
-                if (NewY < WorkingRect.Top) NewY = WorkingRect.Top; ;
+                if (NewY < WorkingRect.Top) NewY = WorkingRect.Top;
             }
-            if (WIdth > WorkingRect.Right)
+            if (NRight > WorkingRect.Right)
             {
                 NewX = WorkingRect.Right - this.Size.Width;
                 if (NewX < WorkingRect.Left) NewX = WorkingRect.Left;
@@ -165,14 +165,14 @@ namespace Calendar
                 flowLayoutPanelCtls.Controls[NCtl].Dispose();
             }
             flowLayoutPanelCtls.Controls.Clear();
-            foreach (Control Clt in FlpSender.Controls)
+            foreach (Control CtrlCell in FlpSender.Controls)
             {
                 Control C;
-                if (Clt as CheckBox != null)
+                if (CtrlCell as CheckBox != null)
                 {
                     CheckBox Cb = new CheckBox();
-                    Cb.Checked = (Clt as CheckBox).Checked;
-                    Cb.AutoEllipsis = (Clt as CheckBox).AutoEllipsis;
+                    Cb.Checked = (CtrlCell as CheckBox).Checked;
+                    Cb.AutoEllipsis = (CtrlCell as CheckBox).AutoEllipsis;
                     Cb.MouseClick += new MouseEventHandler(pnlCellCtrl_MouseClick);
                     Cb.CheckStateChanged += new EventHandler(CbCntrl_CheckStateChanged);
                     C = Cb;
@@ -182,20 +182,20 @@ namespace Calendar
                     Label Lbl = new Label();
 
                     // Labels aligned top-right are not copied.
-                    if ((Clt as Label).TextAlign == ContentAlignment.TopRight) continue;
-                    Lbl.AutoSize = (Clt as Label).AutoSize;
-                    Lbl.AutoEllipsis = (Clt as Label).AutoEllipsis;
+                    if ((CtrlCell as Label).TextAlign == ContentAlignment.TopRight) continue;
+                    Lbl.AutoSize = (CtrlCell as Label).AutoSize;
+                    Lbl.AutoEllipsis = (CtrlCell as Label).AutoEllipsis;
                     Lbl.MouseClick += new MouseEventHandler(pnlCellCtrl_MouseClick);
                     C = Lbl;
                 } 
 
-                C.Text = Clt.Text;
-                C.Font = Clt.Font;
-                C.Height = Clt.Height;
-                C.Margin = Clt.Margin;
-                C.Padding = Clt.Padding;
-                C.Name = Clt.Name;
-                C.ForeColor = Clt.ForeColor;
+                C.Text = CtrlCell.Text;
+                C.Font = CtrlCell.Font;
+                C.Height = CtrlCell.Height;
+                C.Margin = CtrlCell.Margin;
+                C.Padding = CtrlCell.Padding;
+                C.Name = CtrlCell.Name;
+                C.ForeColor = CtrlCell.ForeColor;
                 // Full panel width puts each copy on its own row of the flow layout.
                 C.Width = flowLayoutPanelCtls.Width;
                 flowLayoutPanelCtls.Controls.Add(C);
