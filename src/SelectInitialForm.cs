@@ -26,9 +26,9 @@ namespace Calendar
 	    }
 
         private System.ComponentModel.IContainer components = null;
-        private System.Windows.Forms.DateTimePicker dateTimePicker1;
-        private System.Windows.Forms.Label label1;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.DateTimePicker dateTimePickerStart;
+        private System.Windows.Forms.Label labelStart;
+        private System.Windows.Forms.Label labelEvery;
         private System.Windows.Forms.NumericUpDown numericUpDownEvery;
         private System.Windows.Forms.ComboBox comboBoxDurations;
         private System.Windows.Forms.Button buttonOk;
@@ -70,7 +70,7 @@ namespace Calendar
         /// </summary>
         private void buttonOk_Click(object sender, EventArgs e)
         {
-            MFormDuplicateItem.SelectInitial(dateTimePicker1.Value,
+            MFormDuplicateItem.SelectInitial(dateTimePickerStart.Value,
                                  (int)numericUpDownEvery.Value,
                                  ((DurationVal)(comboBoxDurations.SelectedItem)).Value ,
                                  (int)(numericUpDownTimes.Value));
@@ -100,9 +100,9 @@ namespace Calendar
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SelectInitialForm));
-            this.dateTimePicker1 = new System.Windows.Forms.DateTimePicker();
-            this.label1 = new System.Windows.Forms.Label();
-            this.label2 = new System.Windows.Forms.Label();
+            this.dateTimePickerStart = new System.Windows.Forms.DateTimePicker();
+            this.labelStart = new System.Windows.Forms.Label();
+            this.labelEvery = new System.Windows.Forms.Label();
             this.numericUpDownEvery = new System.Windows.Forms.NumericUpDown();
             this.comboBoxDurations = new System.Windows.Forms.ComboBox();
             this.buttonOk = new System.Windows.Forms.Button();
@@ -113,30 +113,30 @@ namespace Calendar
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownTimes)).BeginInit();
             this.SuspendLayout();
             // 
-            // dateTimePicker1
+            // dateTimePickerStart
             // 
-            this.dateTimePicker1.Location = new System.Drawing.Point(179, 9);
-            this.dateTimePicker1.Name = "dateTimePicker1";
-            this.dateTimePicker1.Size = new System.Drawing.Size(200, 20);
-            this.dateTimePicker1.TabIndex = 5;
+            this.dateTimePickerStart.Location = new System.Drawing.Point(179, 9);
+            this.dateTimePickerStart.Name = "dateTimePickerStart";
+            this.dateTimePickerStart.Size = new System.Drawing.Size(200, 20);
+            this.dateTimePickerStart.TabIndex = 5;
             // 
-            // label1
+            // labelStart
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(12, 9);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(161, 13);
-            this.label1.TabIndex = 4;
-            this.label1.Text = "Initially select dates starting from:";
+            this.labelStart.AutoSize = true;
+            this.labelStart.Location = new System.Drawing.Point(12, 9);
+            this.labelStart.Name = "labelStart";
+            this.labelStart.Size = new System.Drawing.Size(161, 13);
+            this.labelStart.TabIndex = 4;
+            this.labelStart.Text = "Initially select dates starting from:";
             // 
-            // label2
+            // labelEvery
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new System.Drawing.Point(12, 36);
-            this.label2.Name = "label2";
-            this.label2.Size = new System.Drawing.Size(101, 13);
-            this.label2.TabIndex = 4;
-            this.label2.Text = "and recurring every:";
+            this.labelEvery.AutoSize = true;
+            this.labelEvery.Location = new System.Drawing.Point(12, 36);
+            this.labelEvery.Name = "labelEvery";
+            this.labelEvery.Size = new System.Drawing.Size(101, 13);
+            this.labelEvery.TabIndex = 4;
+            this.labelEvery.Text = "and recurring every:";
             // 
             // numericUpDownEvery
             // 
@@ -213,13 +213,13 @@ namespace Calendar
             this.ClientSize = new System.Drawing.Size(397, 114);
             this.Controls.Add(this.buttonCancel);
             this.Controls.Add(this.buttonOk);
-            this.Controls.Add(this.dateTimePicker1);
+            this.Controls.Add(this.dateTimePickerStart);
             this.Controls.Add(this.comboBoxDurations);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.labelStart);
             this.Controls.Add(this.numericUpDownTimes);
             this.Controls.Add(this.numericUpDownEvery);
             this.Controls.Add(this.labelTimes);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.labelEvery);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
             this.Name = "SelectInitialForm";
             this.Text = "Select Initial Dates";
