@@ -83,9 +83,9 @@ namespace Calendar
                 DbgLog Slog = GetDbglog();
                 if (Slog != null && LogLevelCur() >= Loglev)
                 {
-                    using (System.IO.StreamWriter SwPath = new System.IO.StreamWriter(Slog.LogFilePath(), true))
+                    using (System.IO.StreamWriter SwLog = new System.IO.StreamWriter(Slog.LogFilePath(), true))
                     {
-                        SwPath.WriteLine(DateTime.Now.ToString("G") + " " + StrLog);
+                        SwLog.WriteLine(DateTime.Now.ToString("G") + " " + StrLog);
                     }
                 }
             }
