@@ -87,7 +87,7 @@ namespace Calendar
 		protected String MEidStoreCal;
 		protected String MEidStoreTasks;
 
-		protected String MEntryidItemChanging;					// EID of item eing changed
+		protected String MEntryidItemChanging;					// EID of item being changed
 
 		protected List<ICalEventsObserver> MListCaleventsobserver;
 		protected List<Control> MListControlsForMonth;
@@ -125,6 +125,8 @@ namespace Calendar
 			}
 			base.Dispose(disposing);
 		}
+
+		#region Windows Form Designer generated code
 
 		void InitializeComponent() {
 			this.components = new System.ComponentModel.Container();
@@ -356,6 +358,8 @@ namespace Calendar
 
 		}
 
+		#endregion
+
 		public SyvorixCalendar() {
 			MBDidVersionCheck = false;
 			MWidthTableDiff = -1;
@@ -395,15 +399,14 @@ namespace Calendar
 			return MReg;
 		}
 
-		private ColRow ColRowFromDate(System.DateTime dt) {
+		private ColRow ColRowFromDate(System.DateTime Dt) {
 			// Days from the grid start become a cell: column is the remainder mod 7, row is the
 			// quotient plus 1 because row 0 holds the weekday labels. Example: 9 days in gives
 			// column 2, row 2.
-			TimeSpan ts = dt.Date - MDtGridStart;
-			int NRet = ts.Days;
+			int NDays = (Dt.Date - MDtGridStart).Days;
 			ColRow Cro = new ColRow();
-			Cro.MCol = NRet % 7;
-			Cro.MRow = NRet / 7 + 1;
+			Cro.MCol = NDays % 7;
+			Cro.MRow = NDays / 7 + 1;
 			return Cro;
 		}
 
@@ -675,10 +678,8 @@ namespace Calendar
 			// 41 days past the start gives 42 cells, six rows of seven; with a five-day week, 2
 			// fewer days are counted.
 			MDtGridEnd = MDtGridStart.AddDays(41 - (7 - MCDaysPerWeek));
-			DateTime Dt = DtFirst;
-			int Month = Dt.Month;
 			int NMonth = 0;
-			for(Dt = MDtGridStart; Dt <= MDtGridEnd; Dt = Dt.AddDays(1)) {
+			for(DateTime Dt = MDtGridStart; Dt <= MDtGridEnd; Dt = Dt.AddDays(1)) {
 				Panel Pnl = (Panel)tableLayoutPanelCal.GetControlFromPosition(NCol, NRow);
 				FlowLayoutPanel FlpInner = this.GetFlowLayoutPanel(Pnl);
 				Label Lbl = new Label();
@@ -746,7 +747,7 @@ namespace Calendar
 		}
 
 		private FlowLayoutPanel GetFlowLayoutPanel(Panel Pnl) {
-			FlowLayoutPanel Flp = null; ;
+			FlowLayoutPanel Flp = null;
 			foreach(Control Ctrl in Pnl.Controls) {
 				Flp = Ctrl as FlowLayoutPanel;
 				if(Flp != null) {
@@ -810,10 +811,9 @@ namespace Calendar
 			if(Foldertype == OlDefaultFolders.olFolderCalendar) {
 				return SimpleMonthFilterForField("Start");
 			} else if(Foldertype == OlDefaultFolders.olFolderTasks) {
-				// Status 2 is the completed state compared against in these filters, so completed
-				// tasks are matched by DateCompleted and the rest by DueDate.
-				string StrIncompleteFilter = "[Status] <> 2 AND (" + SimpleMonthFilterForField("DueDate") + ")";
-				string StrCompleteFilter = "[Status] = 2 AND (" + SimpleMonthFilterForField("DateCompleted") + ")";
+				// Completed tasks are matched by DateCompleted and the rest by DueDate.
+				string StrIncompleteFilter = "[Status] <> " + (int)OlTaskStatus.olTaskComplete + " AND (" + SimpleMonthFilterForField("DueDate") + ")";
+				string StrCompleteFilter = "[Status] = " + (int)OlTaskStatus.olTaskComplete + " AND (" + SimpleMonthFilterForField("DateCompleted") + ")";
 				return "(" + StrIncompleteFilter + ") OR (" + StrCompleteFilter + ")";
 			}
 			return "";
@@ -838,10 +838,10 @@ namespace Calendar
 				// keeping overdue tasks off other months.
 				if(Foldertype == OlDefaultFolders.olFolderTasks) {
 					if(System.DateTime.Now >= MDtGridStart && System.DateTime.Now < MDtGridEnd.AddDays(1)) {
-						string StrOver = "[Status] <> 2 AND [DueDate] < '" + System.DateTime.Now.ToShortDateString() + "'";
+						string StrOver = "[Status] <> " + (int)OlTaskStatus.olTaskComplete + " AND [DueDate] < '" + System.DateTime.Now.ToShortDateString() + "'";
 						StrFilter = "(" + StrFilter + ") OR (" + StrOver + ")";
 					} else {
-						string StrFuture = "[Status] = 2 OR [DueDate] >= '" + System.DateTime.Now.ToShortDateString() + "'";
+						string StrFuture = "[Status] = " + (int)OlTaskStatus.olTaskComplete + " OR [DueDate] >= '" + System.DateTime.Now.ToShortDateString() + "'";
 						StrFilter = "(" + StrFilter + ") AND (" + StrFuture + ")";
 					}
 				}
@@ -970,9 +970,9 @@ namespace Calendar
 		private void AddControlForItem(FlowLayoutPanel PnlDay, Object OutItem) {
 			AppointmentItem Appt = OutItem as AppointmentItem;
 			bool BFreeEvent = Appt != null && Appt.AllDayEvent && Appt.BusyStatus == OlBusyStatus.olFree;
-			int Nlocation = -1;
+			int NLocation = -1;
 			if(Appt != null) {
-				int n = 0;
+				int NIndex = 0;
 				foreach(Control Ctrl in PnlDay.Controls) {
 					CheckBox CheckBx = Ctrl as CheckBox;
 					Label Lbl = Ctrl as Label;
@@ -981,13 +981,13 @@ namespace Calendar
 					// is inserted, so all-day notes sit above timed items and appointments sit
 					// above tasks.
 					if(CheckBx != null || (BFreeEvent && Lbl != null && Char.IsDigit(Lbl.Text[0]) && (Lbl.Text.Contains("p") || Lbl.Text.Contains("a")))) {
-						Nlocation = n;
+						NLocation = NIndex;
 						break;
 					}
-					n++;
+					NIndex++;
 				}
 			}
-			AddControlForItem(PnlDay, OutItem, Nlocation);
+			AddControlForItem(PnlDay, OutItem, NLocation);
 		}
 
 		protected void AddControlForItem(FlowLayoutPanel PnlDay, Object OutItem, int IndexToUse) {
@@ -1027,9 +1027,9 @@ namespace Calendar
 				}
 				CheckBx.CheckStateChanged += new EventHandler(this.CbCntrl_CheckStateChanged);
 			}
-			Ctrl = Lbl == null ? (Control)CheckBx : (Control)Lbl;
+			Ctrl = Lbl == null ? (Control)CheckBx : Lbl;
 			Ctrl.Text = StrText;
-			Ctrl.Name = Appt != null ? Appt.EntryID : Ti.EntryID; ;
+			Ctrl.Name = Appt != null ? Appt.EntryID : Ti.EntryID;
 			if(Lbl != null) {
 				Lbl.TextAlign = ContentAlignment.MiddleLeft;
 			} else {
@@ -1037,7 +1037,7 @@ namespace Calendar
 			}
 			Ctrl.Width = PnlDay.Width;
 			Ctrl.Height = CheckBx != null ? 17 : 15;
-			Ctrl.Font = new Font(Ctrl.Font.FontFamily, (float)(Ctrl.Font.Size - 1));				// Can't go too small...
+			Ctrl.Font = new Font(Ctrl.Font.FontFamily, Ctrl.Font.Size - 1);				// Can't go too small...
 			Ctrl.Margin = new Padding(0);
 			Ctrl.ContextMenuStrip = contextMenuStripAddNew;
 			PnlDay.Controls.Add(Ctrl);
@@ -1053,18 +1053,18 @@ namespace Calendar
 		}
 
 		private int RemoveControlForItem(FlowLayoutPanel PnlDay, Object OutItem) {
-			int Nlocation = -1;
+			int NLocation = -1;
 			AppointmentItem Appt = OutItem as AppointmentItem;
 			TaskItem Ti = OutItem as TaskItem;
 			Control[] Actrl = PnlDay.Controls.Find(Appt != null ? Appt.EntryID : Ti.EntryID, false);
 			Control CtrlLabel = Actrl.Length > 0 ? Actrl[0] : null;
 			if(CtrlLabel != null) {
-				Nlocation = PnlDay.Controls.GetChildIndex(CtrlLabel);
-				PnlDay.Controls.RemoveAt(Nlocation);
+				NLocation = PnlDay.Controls.GetChildIndex(CtrlLabel);
+				PnlDay.Controls.RemoveAt(NLocation);
 				MListControlsForMonth.Remove(CtrlLabel);
 				RemoveExpandoButton(PnlDay);
 			}
-			return Nlocation;
+			return NLocation;
 		}
 
 		/////////////////////////////////////////////////////////////////////////////////////
@@ -1083,7 +1083,7 @@ namespace Calendar
 			this.BeginInvoke(DaddControlForItem, ItemAdded);
 		}
 
-		public delegate void DelegChangeControlForItem(Object ItemAdded);
+		public delegate void DelegChangeControlForItem(Object ItemChanged);
 
 		protected void OnItemChange(Object ItemChanged) {
 			DelegChangeControlForItem DchangeControlForItem = new DelegChangeControlForItem(ChangeItemOnCalendar);
@@ -1173,8 +1173,8 @@ namespace Calendar
 					// Removing from the old cell first and reinserting at the same index keeps the
 					// item's order when it stays on the same day; a move to another day appends
 					// it.
-					int Nlocation = RemoveControlForItem(FlpOld != null ? FlpOld : Flp, ItemChanged);
-					AddControlForItem(Flp, ItemChanged, FlpOld == Flp ? Nlocation : -1);
+					int NLocation = RemoveControlForItem(FlpOld != null ? FlpOld : Flp, ItemChanged);
+					AddControlForItem(Flp, ItemChanged, FlpOld == Flp ? NLocation : -1);
 				} else if(FlpOld != null) {
 					// Moved out of the grid: only its old control goes.
 					RemoveControlForItem(FlpOld, ItemChanged);
@@ -1476,8 +1476,7 @@ namespace Calendar
 		}
 
 		protected string VersionString() {
-			int NMajorVer = 1;
-			int NMinorVer = 0;
+			int NMajorVer, NMinorVer;
 			VersionCheck.GetVersion(out NMajorVer, out NMinorVer);
 			return "" + NMajorVer + "." + NMinorVer;
 		}
@@ -1877,7 +1876,7 @@ namespace Calendar
 					// A drag starts only after the pointer moves over 10 pixels in either axis
 					// from the press, so plain clicks still open items.
 					if(NDx > 10 || NDy > 10) {
-						Object ObjItem = GetItemFromCtrl(Ctrl);
+						GetItemFromCtrl(Ctrl);
 						DataObject Dob = new DataObject();
 						if(!MBDisabled) {
 							Dob.SetData("SyvorixOutlookItem", Ctrl.Name);
